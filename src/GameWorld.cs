@@ -146,7 +146,7 @@ namespace GravityPong {
         public void setup(Control control, List<PlayerIndex> readyPlayers, Dictionary<PlayerIndex, ControlType> playerControls,
                           Dictionary<Color, Picture> Crosshairs)
         {
-            if (gameType == GameType.GAMESINGLE)
+            if (gameType == GameType.GAME2P)
             {
                 Fields.Add(new Field(WorldTexts["field"], 0f));
 
@@ -377,7 +377,7 @@ namespace GravityPong {
                     foreach (Powerup i in powerups)
                     {
                         if (players[0].Cursor.Capturable && Vector2.Distance(players[0].Cursor.Position, Utility.screenpol2cart(i.R, i.Th)) <= (players[0].Cursor.Radius))
-                            if (powerupsOf(players[0]) < 6 && i.State == CollectState.FLOATING)
+                            if (powerupsOf(players[0]) < 6 && i.State == CollectState.COLLECTABLE)
                             {
                                 SoundHandler.Play(SoundHandler.collect[Powerup.typeAsStr(i.Type)], options.Voicevol);
                                 if (players[0].Points < 99)
@@ -397,7 +397,7 @@ namespace GravityPong {
                     foreach (Powerup i in powerups)
                     {
                         if (players[1].Cursor.Capturable && Vector2.Distance(players[1].Cursor.Position, Utility.screenpol2cart(i.R, i.Th)) <= (players[1].Cursor.Radius))
-                            if (powerupsOf(players[1]) < 6 && i.State == CollectState.FLOATING)
+                            if (powerupsOf(players[1]) < 6 && i.State == CollectState.COLLECTABLE)
                             {
                                 SoundHandler.Play(SoundHandler.collect[Powerup.typeAsStr(i.Type)], options.Voicevol);
                                 if (players[1].Points < 99)
@@ -420,7 +420,7 @@ namespace GravityPong {
                         foreach (Powerup i in powerups)
                         {
                             if (p.Cursor.Capturable && Vector2.Distance(p.Cursor.Position, Utility.screenpol2cart(i.R, i.Th)) <= (p.Cursor.Radius))
-                                if (i.State == CollectState.FLOATING && powerupsOf(p) < 6)
+                                if (i.State == CollectState.COLLECTABLE && powerupsOf(p) < 6)
                                 {
                                     SoundHandler.Play(SoundHandler.collect[Powerup.typeAsStr(i.Type)], options.Voicevol);
                                     if (p.Points < 99)
@@ -544,7 +544,7 @@ namespace GravityPong {
                         options.achieveGoals[45].update(options, true);
                     foreach (Ball b in balls)
                     {
-                        if (gameType == GameType.GAMESINGLE || gameType == GameType.WALLBALL)
+                        if (gameType == GameType.GAME2P || gameType == GameType.WALLBALL)
                         {
                             // In one- and two-player field modes, Divine Wind sends every ball
                             // away from the owner. A flipped owner's paddle (player 1) gets balls
@@ -866,7 +866,7 @@ namespace GravityPong {
         /// </summary>
         public void addBall()
         {
-            if (gameType == GameType.GAMESINGLE)
+            if (gameType == GameType.GAME2P)
             {
                 int flip = Utility.Random() < .5f ? 1 : -1;
                 // In two-player mode the ball starts at angle π, opposite the seam where both
@@ -928,7 +928,7 @@ namespace GravityPong {
 
         public void addPowerup(PType type)
         {
-            if (gameType == GameType.GAMESINGLE)
+            if (gameType == GameType.GAME2P)
             {
                 // In one- and two-player modes, powerups spawn only in the half of the ring from
                 // π/2 to 3π/2, away from the seam where the paddles sit. They start just inside
@@ -1254,7 +1254,7 @@ namespace GravityPong {
                 }
 
                 //Point Logic
-                if (gameType == GameType.GAMESINGLE)
+                if (gameType == GameType.GAME2P)
                 {
                     // These checks iterate a copy of the ball list because handling a ball may
                     // call lose() and change state while the loop runs.
@@ -1977,7 +1977,7 @@ namespace GravityPong {
                 if (Players.Count > 1 || wnrPlay.Points > 0)
                 {
                     batch.DrawString(scoreFont, "Player " + wnrPlay.PlayerNum + " Wins!", Utility.screenCenter + new Vector2(-165, 50) * mod, wnrPlay.PlayerColor, 0f, Vector2.Zero, 2.3f * mod, SpriteEffects.None, 0f);
-                    if (gameType == GameType.GAMESINGLE || gameType == GameType.WALLBALL)
+                    if (gameType == GameType.GAME2P || gameType == GameType.WALLBALL)
                     {
                         Player other = wnrPlay;
                         foreach (Player p in Players)

@@ -94,7 +94,7 @@ namespace GravityPong
             }
             }
         }
-        public bool Flipped { get { return flip == SpriteEffects.FlipHorizontally; } }
+        public bool Flipped { get { return flip == SpriteEffects.FlipVertically; } }
         public List<string> Effects { get { return effects; } set { effects = value; } }
         public string Type { get { return type; } }
         public Player Owner { get { return owner; } set { owner = value; } }
@@ -183,7 +183,7 @@ namespace GravityPong
         //Change flip status of pic
         public void flipPic()
         {
-            flip = !Flipped ? SpriteEffects.FlipHorizontally : SpriteEffects.None;
+            flip = !Flipped ? SpriteEffects.FlipVertically : SpriteEffects.None;
         }
 
         //Move r by point*deltaR, and return amount moved
