@@ -125,22 +125,6 @@ namespace GravityPong.Tests
             Frame();
         }
 
-        /// <summary>
-        /// Steers with the stick each frame towards the target until the position is within a
-        /// pixel or two of it.
-        /// </summary>
-        public void Steer(int pad, int axisX, Func<Vector2> position, Vector2 target, float gain)
-        {
-            for (int i = 0; i < 400 && Vector2.Distance(position(), target) > 1.5f; i++)
-            {
-                GravityPong.Tests.Pads.Stick(Pads[pad], axisX, (target - position()) * gain);
-                Frame();
-            }
-            GravityPong.Tests.Pads.Stick(Pads[pad], axisX, Vector2.Zero);
-            Frame();
-            Assert.InRange(Vector2.Distance(position(), target), 0, 6);
-        }
-
         public T Get<T>(string field)
         {
             return (T)typeof(Game).GetField(field, Any).GetValue(Game);
@@ -152,6 +136,7 @@ namespace GravityPong.Tests
         }
 
         public string State { get { return Get<object>("gamestate").ToString(); } }
+        public bool Exiting { get { return Get<int>(platform, "_isExiting") > 0; } }
         public GameOptions Options { get { return Get<GameOptions>("options"); } }
         public GameWorld World { get { return Get<GameWorld>("world"); } }
 
