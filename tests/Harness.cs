@@ -26,7 +26,7 @@ namespace GravityPong.Tests
         [DllImport(SDL)] static extern void SDL_JoystickUpdate();
 
         public const int A = 0, B = 1, Y = 3, Back = 4, Start = 6, LB = 9, RB = 10, Up = 11, Down = 12, Left = 13, Right = 14;
-        public const int LeftX = 0, LeftY = 1, RightX = 2, RightY = 3;
+        public const int LeftX = 0, RightX = 2, LeftTrigger = 4, RightTrigger = 5;
 
         public static IntPtr Attach()
         {
@@ -42,6 +42,12 @@ namespace GravityPong.Tests
         public static void Set(IntPtr pad, int button, bool down)
         {
             SDL_JoystickSetVirtualButton(pad, button, (byte)(down ? 1 : 0));
+            SDL_JoystickUpdate();
+        }
+
+        public static void Axis(IntPtr pad, int axis, short value)
+        {
+            SDL_JoystickSetVirtualAxis(pad, axis, value);
             SDL_JoystickUpdate();
         }
 

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace GravityPong.Tests
@@ -84,6 +85,7 @@ namespace GravityPong.Tests
                 h.Until(() => h.State == "TITLE");
                 Assert.Equal(WorldState.RETURN, world.state);
                 Assert.Null(h.World);
+                Assert.Same(SoundHandler.titleMusic, MediaPlayer.Queue.ActiveSong);
             }
         }
 
@@ -173,6 +175,8 @@ namespace GravityPong.Tests
                 h.Options.scoremode = false;
                 h.Options.gameTime = 1f;
                 GameWorld world = h.StartMatch(WallBall);
+                Assert.Contains(MediaPlayer.Queue.ActiveSong, SoundHandler.gameSongs);
+                Assert.True(h.Options.isEnabled(MediaPlayer.Queue.ActiveSong));
                 h.Frames(30);
                 Assert.Equal(WorldState.PLAYING, world.state);
                 h.Until(() => world.state != WorldState.PLAYING, 60);

@@ -172,6 +172,10 @@ namespace GravityPong.Tests
                 Assert.Equal(OptionState.SELECTED, Part<OptionBox>(h, "scoremodeBox").State);
                 Assert.True(GameOptions.Load().scoremode);
 
+                Click(h, Part<OptionBox>(h, "fullScreenBox").Rectangle);
+                Assert.True(h.Get<GraphicsDeviceManager>("graphics").IsFullScreen);
+                Assert.Equal(35, Part<List<PowerupBox>>(h, "powerupBoxes").Count);
+
                 Click(h, Part<OptionBox>(h, "achieveBox").Rectangle);
                 Assert.Equal(1, Part<int>(h, "page"));
                 for (int i = 0; i < 6; i++)

@@ -31,6 +31,14 @@ namespace GravityPong.Tests
             return p;
         }
 
+        static void Pull(Harness h, int trigger)
+        {
+            Pads.Axis(h.Pads[0], trigger, 32767);
+            h.Frame();
+            Pads.Axis(h.Pads[0], trigger, 0);
+            h.Frame();
+        }
+
         [Fact]
         public void SpawnedPowerupIsCapturedHeldAndDeployedUntilItEnds()
         {
@@ -54,7 +62,17 @@ namespace GravityPong.Tests
                 Assert.Equal(1, player.Points);
                 Assert.Equal(1, world.powerupsOf(player));
 
+                // The triggers cycle what the player holds; LB deploys the first one.
+                world.addPowerup(PType.PADDLE_EXTEND);
+                Powerup held = world.Powerups[1];
+                held.State = CollectState.COLLECTED;
+                held.Owner = player;
+                Pull(h, Pads.RightTrigger);
+                Assert.Equal(new[] { held, p }, world.Powerups);
+                Pull(h, Pads.LeftTrigger);
+                Assert.Equal(new[] { p, held }, world.Powerups);
                 h.Press(0, Pads.LB);
+                Assert.Equal(CollectState.COLLECTED, held.State);
                 Assert.Equal(CollectState.DEPLOYED, p.State);
                 Assert.Equal(new Vector2(3.5f, 1.5f), player.Paddle.TempScale);
                 h.Until(() => !world.Powerups.Contains(p), 240);

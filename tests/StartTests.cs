@@ -1,4 +1,4 @@
-using Microsoft.Xna.Framework.Storage;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace GravityPong.Tests
@@ -15,6 +15,22 @@ namespace GravityPong.Tests
                 h.Until(() => h.State == "TITLE");
                 Assert.Equal("", Utility.message);
                 Assert.NotNull(Utility.storageDevice);
+                Assert.Same(SoundHandler.titleMusic, MediaPlayer.Queue.ActiveSong);
+            }
+        }
+
+        [Fact]
+        public void YOnTheTitleReselectsStorageAndReloadsTheOptions()
+        {
+            using (Harness h = new Harness())
+            {
+                h.Options.achievePoints = 5;
+                GameOptions.Save(h.Options);
+                h.Options.achievePoints = 7;
+                h.Press(0, Pads.Y);
+                h.Until(() => h.State == "TITLE");
+                Assert.Equal(5, h.Options.achievePoints);
+                Assert.Same(h.Options, Harness.Get<GameOptions>(h.Get<TitleOptions>("titleOptions"), "options"));
             }
         }
 
