@@ -30,8 +30,11 @@ namespace GravityPong
         OptionBox rumbleBox, scoremodeBox;
         OptionBox setsBox, fullScreenBox, clearBox, achieveBox;
         OptionBox backBox, prevBox, nextBox;
+        /// <summary>
+        /// One slider per VolumeType, in the enum's order, so slider i is (VolumeType)i.
+        /// </summary>
         List<Slider> sliders;
-        List<VolumeType> sliderTypes;
+        static readonly string[] sliderNames = { "Sound Effects", "Music", "Voice" };
 
         int page;
         int achievePage;
@@ -110,12 +113,10 @@ namespace GravityPong
             titleSongBoxes.Add(makeCheckbox(worldTexts["box"], worldTexts["x"], 0.72f, 0.565f, "Title Song 2"));
 
             sliders = new List<Slider>();
-            sliderTypes = new List<VolumeType>();
             foreach (VolumeType type in Utility.GetValues<VolumeType>())
             {
                 Rectangle rect = screenRect(0.66f, 0.63f + 0.065f * sliders.Count, 0.3f, 0);
                 sliders.Add(new Slider(worldTexts["slide"], worldTexts["slider"], new Vector2(rect.X, rect.Y), options.getVol(type), 1, rect.Width));
-                sliderTypes.Add(type);
             }
 
             rumbleBox = makeCheckbox(worldTexts["box"], worldTexts["x"], 0.46f, 0.83f, "Rumble");
@@ -151,7 +152,7 @@ namespace GravityPong
             rumbleBox.State = toggleState(false, options.rumble);
             scoremodeBox.State = toggleState(false, options.scoremode);
             for (int i = 0; i < sliders.Count; i++)
-                sliders[i].Val = options.getVol(sliderTypes[i]);
+                sliders[i].Val = options.getVol((VolumeType)i);
         }
 
         /// <summary>
@@ -217,9 +218,9 @@ namespace GravityPong
             {
                 if (sliders[i].click(pos))
                 {
-                    if (sliderTypes[i] == VolumeType.SFX)
+                    if ((VolumeType)i == VolumeType.SFX)
                         options.Sfxvol = sliders[i].Val;
-                    else if (sliderTypes[i] == VolumeType.MUSIC)
+                    else if ((VolumeType)i == VolumeType.MUSIC)
                         options.Musvol = sliders[i].Val;
                     else
                         options.Voicevol = sliders[i].Val;
@@ -282,6 +283,14 @@ namespace GravityPong
             batch.DrawString(font, text, Utility.screenOrigin + Utility.screenSize * new Vector2(x, y), color, 0f, Vector2.Zero, size * scale, SpriteEffects.None, 0f);
         }
 
+        /// <summary>
+        /// A cost of -1 marks an item that only the full game unlocks.
+        /// </summary>
+        private void drawCost(SpriteBatch batch, int cost)
+        {
+            drawText(batch, scorefont, cost > 0 ? "Cost: " + cost : "Unlocked in the full game", 0.02f, 0.86f, Color.Gold, 0.8f);
+        }
+
         private void drawHover(SpriteBatch batch, Point n)
         {
             foreach (PowerupBox box in powerupBoxes)
@@ -291,13 +300,13 @@ namespace GravityPong
                     drawText(batch, optionfont, Powerup.typeAsName(box.type), 0.02f, 0.7f, Color.DodgerBlue, 0.6f);
                     drawText(batch, scorefont, Powerup.powerupDescription(box.type), 0.02f, 0.76f, Color.White, 0.8f);
                     if (options.isLocked(box.type))
-                        drawText(batch, scorefont, options.powercost[box.type] > 0 ? "Cost: " + options.powercost[box.type] : "Unlocked in the full game", 0.02f, 0.86f, Color.Gold, 0.8f);
+                        drawCost(batch, options.powercost[box.type]);
                 }
             }
             for (int i = 0; i < songBoxes.Count; i++)
             {
                 if (songBoxes[i].Rectangle.Contains(n) && options.isLocked(SoundHandler.gameSongs[i]))
-                    drawText(batch, scorefont, options.songcost[i] > 0 ? "Cost: " + options.songcost[i] : "Unlocked in the full game", 0.02f, 0.86f, Color.Gold, 0.8f);
+                    drawCost(batch, options.songcost[i]);
             }
         }
 
@@ -344,10 +353,9 @@ namespace GravityPong
                     box.Draw(batch);
                 foreach (OptionBox box in titleSongBoxes)
                     box.Draw(batch);
-                string[] sliderNames = { "Sound Effects", "Music", "Voice" };
                 for (int i = 0; i < sliders.Count; i++)
                 {
-                    drawText(batch, optionfont, sliderNames[(int)sliderTypes[i]], 0.46f, 0.625f + 0.065f * i, Color.LawnGreen, 0.5f);
+                    drawText(batch, optionfont, sliderNames[i], 0.46f, 0.625f + 0.065f * i, Color.LawnGreen, 0.5f);
                     sliders[i].Draw(batch);
                 }
                 rumbleBox.Draw(batch);
