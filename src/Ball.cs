@@ -160,16 +160,16 @@ namespace GravityPong {
             // A push in the same radial direction as DR slows the angular speed by half the push;
             // an opposing push speeds it up.
             if (Math.Sign(angact) == Math.Sign(DR)) {
-                DTh -= angact * Math.Sign(DTh) * 0.5f;
+                DTh -= Math.Abs(angact) * Math.Sign(DTh) * 0.5f;
             } else {
-                DTh += angact * Math.Sign(DTh) * 0.5f;
+                DTh += Math.Abs(angact) * Math.Sign(DTh) * 0.5f;
             }
             DR += angact;
 
             SoundHandler.Play(SoundHandler.bounce, options.Sfxvol);
-            // Rumble strength follows the new DTh. A DTh of 1.0 gives 0.48, and any negative DTh
-            // gives the floor of 0.15.
-            float rum = MathHelper.Clamp(0.55f * DTh - 0.07f,0.15f,0.7f);
+            // Rumble strength follows the new angular speed. A speed of 1.0 gives 0.48, and
+            // the floor is 0.15.
+            float rum = MathHelper.Clamp(0.55f * Math.Abs(DTh) - 0.07f,0.15f,0.7f);
             pad.Owner.Rumble(dThminNorm,rum);
             if (Effects.Contains("electric")) {
                 // Replaces the radial speed, including the push just added, with a random value
@@ -222,14 +222,14 @@ namespace GravityPong {
             float pct = pad.R + pad.Width / 2;
             float angact = Utility.toPercent(Math.Abs(R - pct), 0, pad.Width / 2) * Math.Sign(R - pct) * 0.15f;
             if (Math.Sign(angact) == Math.Sign(DR)) {
-                DTh -= angact * Math.Sign(DTh) * 0.5f;
+                DTh -= Math.Abs(angact) * Math.Sign(DTh) * 0.5f;
             } else {
-                DTh += angact * Math.Sign(DTh) * 0.5f;
+                DTh += Math.Abs(angact) * Math.Sign(DTh) * 0.5f;
             }
             DR += angact;
 
             SoundHandler.Play(SoundHandler.passthrough, options.Sfxvol);
-            float rum = MathHelper.Clamp(0.55f * DTh - 0.07f, 0.15f, 0.7f);
+            float rum = MathHelper.Clamp(0.55f * Math.Abs(DTh) - 0.07f, 0.15f, 0.7f);
             pad.Owner.Rumble(dThminNorm, rum);
             if (Effects.Contains("electric")) {
                 DR = Utility.Random(-dRmax,dRmax);

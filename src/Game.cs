@@ -643,11 +643,10 @@ namespace GravityPong
 				if (Control.WINDOWS)
 				{			
 					//console version has no warning about devices and just boots in once everything is done loading
-					if (control.EnterState == State.PRESSED || control.EState == State.PRESSED)
+					if ((control.EnterState == State.PRESSED || control.EState == State.PRESSED) && loaded)
 					{
-						// This loads options without waiting for loaded. titleOptions only exists
-						// after the final loading step, so an earlier press would use it before
-						// that.
+						// This waits for loaded, because titleOptions only exists after the final
+						// loading step, and that step replaces options with the defaults.
 						options = GameOptions.Load();
 						titleOptions.initialize(Crosshairs,options);
 						gamestate = GameState.TITLE;
@@ -711,6 +710,7 @@ namespace GravityPong
 							}
 							catch
 							{
+								Utility.storageDevice = null;
 								Utility.message = "Warning:  Storage device not selected/connected.  Cannot load or save game.";
 							}
 							if (Utility.storageDevice == null)
@@ -727,8 +727,9 @@ namespace GravityPong
 					else if (saveState == SaveState.CONTINUE)
 					{
 						// The title opens only after the Guide closes, so input does not fall
-						// through to the menu behind it.
-						if (!Guide.IsVisible)
+						// through to the menu behind it, and after the final loading step, which
+						// creates titleOptions and replaces options with the defaults.
+						if (!Guide.IsVisible && loaded)
 						{
 							savePlayer = null;
 							if (Utility.storageDevice != null)
@@ -745,8 +746,8 @@ namespace GravityPong
 			}	
 			else if (gamestate == GameState.TITLE)
 			{
-				// On the console, INITIAL can hand over to TITLE before loading is done, so TITLE
-				// also keeps loading one chunk per frame.
+				// INITIAL hands over to TITLE only once loading is done, so this loads one chunk
+				// per frame only if TITLE is ever reached before that.
 				if (!loaded)
 				{
 					loadPictures();								

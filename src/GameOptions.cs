@@ -759,6 +759,7 @@ namespace GravityPong
                     if (Gamer.SignedInGamers.Count > 0)
                     {
                         StorageContainer container = null;
+                        Stream stream2 = null;
                         try
                         {
                             IAsyncResult async = Utility.storageDevice.BeginOpenContainer("GravityPong_Save", null, null);
@@ -767,7 +768,7 @@ namespace GravityPong
                             async.AsyncWaitHandle.Close();
                             if (container.FileExists("GravityPong_Save_data"))
                             {
-                                Stream stream2 = container.OpenFile("GravityPong_Save_data", FileMode.Open);
+                                stream2 = container.OpenFile("GravityPong_Save_data", FileMode.Open);
 
                                 Type[] types = { typeof(AchieveGoal) };
                                 XmlSerializer serializer = new XmlSerializer(loaded.GetType(), types);
@@ -787,6 +788,8 @@ namespace GravityPong
                         }
                         finally
                         {
+                            if (stream2 != null)
+                                stream2.Dispose();
                             if (container != null)
                                 container.Dispose();
                         }

@@ -192,9 +192,10 @@ namespace GravityPong
             Microsoft.Xna.Framework.Rectangle r = rect;
             Vector2 tpos = textPos;
             Vector2 tpos2 = alttextPos;
-            // The box and both text positions are shifted. The sub-picture rectangle is not
-            // shifted, so only it stays in place while the rest slides.
+            Microsoft.Xna.Framework.Rectangle sr = subrect;
+            // The box, the sub-picture rectangle and both text positions are shifted.
             r.X += (int)(Utility.screenSize.X * (offset - 1));
+            sr.X += (int)(Utility.screenSize.X * (offset - 1));
             tpos.X += (int)(Utility.screenSize.X * (offset - 1));
             tpos2.X += (int)(Utility.screenSize.X * (offset - 1));
 
@@ -237,7 +238,7 @@ namespace GravityPong
                 {
                     subcolor = new Color(subcolor.ToVector3() * 0.35f);
                 }
-                batch.Draw(subpic.Img, subrect, subcolor * offset);
+                batch.Draw(subpic.Img, sr, subcolor * offset);
             }
             if (font != null)
             {

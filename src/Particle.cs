@@ -59,11 +59,12 @@ namespace GravityPong
                     // A rotated sprite can reach out as far as the farthest corner from its pivot,
                     // so a square of that half-size covers any angle.
                     Vector2 size = new Vector2(Texture.Width * Scale.X, Texture.Height * Scale.Y);
+                    Vector2 origin = Origin * Scale;
                     // The diagonal corners are measured here and the other two corners on the next
-                    // line. Origin is used unscaled, while size is scaled.
-                    float max = (float)Math.Max(Origin.Length(), (size - Origin).Length());
-                    float max2 = (float)Math.Max(new Vector2(size.X - Origin.X, Origin.Y).Length(),
-                        new Vector2(Origin.X, size.Y - Origin.Y).Length());
+                    // line, with the origin scaled like the size.
+                    float max = (float)Math.Max(origin.Length(), (size - origin).Length());
+                    float max2 = (float)Math.Max(new Vector2(size.X - origin.X, origin.Y).Length(),
+                        new Vector2(origin.X, size.Y - origin.Y).Length());
                     max = (float)Math.Max(max, max2);
                     rectangle = new RectangleF(Position.X - max, Position.Y - max,
                         max * 2, max * 2);
@@ -140,9 +141,8 @@ namespace GravityPong
                 Velocity -= Velocity * Friction * elapsed;
             }
             Position += Velocity * elapsed;
-            // Only a change in velocity marks the box as stale. A rotation change alone leaves the
-            // cached box untouched.
-            if(Velocity != Vector2.Zero)
+            // A change in velocity or rotation marks the box as stale.
+            if(Velocity != Vector2.Zero || RotationSpeed != 0)
             {
                 Moved = true;
             }

@@ -77,6 +77,12 @@ namespace GravityPong
                 all.Add(rocket);
                 all.Add(good);
                 all.Add(bad);
+                all.Add(five);
+                all.Add(four);
+                all.Add(three);
+                all.Add(two);
+                all.Add(one);
+                all.Add(gameover);
                 foreach (SoundSet d in collect.Values)
                 {
                     all.Add(d);

@@ -226,9 +226,9 @@ namespace GravityPong
                             if (OptionCrosshairs[i].Capturable)
                             {
                                 OptionCrosshairs[i].capture();
-                                // A later pad's miss overwrites clicked, so a pick by an earlier
-                                // pad in the same frame can be reported as false.
-                                clicked = toggleBoxAt(OptionCrosshairs[i].Position, options);
+                                // A later pad's miss keeps a pick by an earlier pad in the same
+                                // frame.
+                                clicked |= toggleBoxAt(OptionCrosshairs[i].Position, options);
                                 SoundHandler.Play(SoundHandler.capture, options.Sfxvol);
                             }
                         }

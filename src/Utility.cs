@@ -84,7 +84,7 @@ namespace GravityPong {
             return new Vector2((float)(global.X + r * Math.Cos((double)angle)), (float)(global.Y - r * Math.Sin((double)angle)));
         }
         public static Vector2 polvel2cart(float dtheta, float dr, float r, float angle) {
-            Vector2 pos = new Vector2((float)(dr * Math.Cos((double)angle) - dtheta * Math.Sin((double)angle)), (float)(dr * Math.Sin((double)angle) - dtheta * Math.Cos((double)angle)));
+            Vector2 pos = new Vector2((float)(dr * Math.Cos((double)angle) - dtheta * Math.Sin((double)angle)), (float)(-dr * Math.Sin((double)angle) - dtheta * Math.Cos((double)angle)));
             return pos;
         }
         public static Vector2 screenpol2cart(float r, float angle) {//circular coordinates using screen as center, with r set as number of radii away

@@ -76,7 +76,7 @@ namespace GravityPong.Tests
         readonly object platform;
         readonly MethodInfo pumpEvents;
 
-        public Harness(int pads = 1, bool start = true, bool keepSave = false)
+        public Harness(int pads = 1, bool start = true, bool keepSave = false, int settle = 15)
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
             if (!keepSave && Directory.Exists(DataHome))
@@ -93,7 +93,7 @@ namespace GravityPong.Tests
             Frame();
             for (int i = 0; i < pads; i++)
                 Pads.Add(GravityPong.Tests.Pads.Attach());
-            Frames(15);
+            Frames(settle);
             if (start)
             {
                 Press(0, GravityPong.Tests.Pads.Start);

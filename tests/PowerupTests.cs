@@ -111,6 +111,16 @@ namespace GravityPong.Tests
                     Assert.Equal(before, Snapshot(world));
                     world.Powerups.Remove(p);
                 }
+
+                // The parachute faces along the ball's screen motion: at the top of the ring,
+                // moving outward and anticlockwise, that is up and to the left.
+                Ball ball = world.Balls[0];
+                ball.Th = MathHelper.PiOver2;
+                ball.DR = 0.3f;
+                ball.DTh = 0.72f;
+                Deploy(world, PType.PARACHUTE_BALL, world.Players[1]);
+                ball.Update(1 / 60f);
+                Assert.InRange(world.LowParticles.Last().Rotation, MathHelper.PiOver2, MathHelper.Pi);
             }
         }
 

@@ -37,7 +37,8 @@ namespace GravityPong.Tests
         [Fact]
         public void APadNotSignedInGetsAWarningAndTheDefaults()
         {
-            using (Harness h = new Harness(2, start: false))
+            // Pressed while loading still runs, so the title waits for its last step.
+            using (Harness h = new Harness(2, start: false, settle: 1))
             {
                 h.Press(1, Pads.Start);
                 h.Until(() => h.State == "TITLE");
