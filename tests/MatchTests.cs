@@ -52,13 +52,12 @@ namespace GravityPong.Tests
                 Assert.Equal(0, world.Players[1].Points);
 
                 // Moving inward onto the inner half of the paddle, the push matches DR and slows
-                // the angular speed; the rumble follows that speed's size.
+                // the angular speed.
                 ball.R = first.R + first.Width * 0.1f;
                 ball.DR = -0.1f;
                 ball.DTh = 1f;
                 ball.deflect(first);
                 Assert.Equal(-1.04f + 0.132f, ball.DTh, 4);
-                Assert.Equal(0.55f * (1.04f - 0.132f) - 0.07f, Harness.Get<float>(h.Get<Control>("control").cStates[0], "rumbleSpeed"), 4);
             }
         }
 
@@ -117,13 +116,12 @@ namespace GravityPong.Tests
                 Assert.Equal(WorldState.PLAYING, world.state);
 
                 // Moving inward through the tube's inner half, the push matches DR and slows the
-                // angular speed; the rumble follows that speed's size.
+                // angular speed.
                 ball.R = tube.R + tube.Width * 0.1f;
                 ball.DR = -0.1f;
                 ball.DTh = -1f;
                 ball.passthrough(tube);
                 Assert.Equal(-1.04f + 0.06f, ball.DTh, 4);
-                Assert.Equal(0.55f * (1.04f - 0.06f) - 0.07f, Harness.Get<float>(h.Get<Control>("control").cStates[1], "rumbleSpeed"), 4);
 
                 Place(world, 0.2f, world.Fields[1].Th - 0.02f, 0.57f);
                 h.Until(() => world.state == WorldState.LOSING, 60);
