@@ -689,7 +689,7 @@ namespace GravityPong
                         StorageContainer container = null;
                         try
                         {
-                            IAsyncResult async = Utility.storageDevice.BeginOpenContainer("GravityPong_Save", null, null);
+                            IAsyncResult async = Utility.storageDevice.BeginOpenContainer(Utility.CONTAINER, null, null);
                             // Blocks the calling thread until the container is open, so this
                             // should not run where a stall would be visible.
                             async.AsyncWaitHandle.WaitOne();
@@ -699,10 +699,10 @@ namespace GravityPong
 
                             // The old file is deleted first, so the new XML never sits on top of
                             // leftover bytes from a longer earlier save.
-                            if (container.FileExists("GravityPong_Save_data"))
-                                container.DeleteFile("GravityPong_Save_data");
+                            if (container.FileExists(Utility.SAVEFILE))
+                                container.DeleteFile(Utility.SAVEFILE);
 
-                            Stream stream = container.CreateFile("GravityPong_Save_data");
+                            Stream stream = container.CreateFile(Utility.SAVEFILE);
 
                             // AchieveGoal is registered as an extra known type so the achieveGoals
                             // list can be written. Load must register the same types to read it
@@ -762,13 +762,13 @@ namespace GravityPong
                         Stream stream2 = null;
                         try
                         {
-                            IAsyncResult async = Utility.storageDevice.BeginOpenContainer("GravityPong_Save", null, null);
+                            IAsyncResult async = Utility.storageDevice.BeginOpenContainer(Utility.CONTAINER, null, null);
                             async.AsyncWaitHandle.WaitOne();
                             container = Utility.storageDevice.EndOpenContainer(async);
                             async.AsyncWaitHandle.Close();
-                            if (container.FileExists("GravityPong_Save_data"))
+                            if (container.FileExists(Utility.SAVEFILE))
                             {
-                                stream2 = container.OpenFile("GravityPong_Save_data", FileMode.Open);
+                                stream2 = container.OpenFile(Utility.SAVEFILE, FileMode.Open);
 
                                 Type[] types = { typeof(AchieveGoal) };
                                 XmlSerializer serializer = new XmlSerializer(loaded.GetType(), types);
@@ -818,13 +818,13 @@ namespace GravityPong
             StorageContainer container = null;
             try
             {
-                IAsyncResult async = Utility.storageDevice.BeginOpenContainer("GravityPong_Save", null, null);
+                IAsyncResult async = Utility.storageDevice.BeginOpenContainer(Utility.CONTAINER, null, null);
                 async.AsyncWaitHandle.WaitOne();
                 container = Utility.storageDevice.EndOpenContainer(async);
                 async.AsyncWaitHandle.Close();
                     
-                if (container.FileExists("GravityPong_Save_data"))
-                    container.DeleteFile("GravityPong_Save_data");
+                if (container.FileExists(Utility.SAVEFILE))
+                    container.DeleteFile(Utility.SAVEFILE);
 
                 Utility.message = "";
             }

@@ -154,10 +154,9 @@ namespace GravityPong {
                 {
                     Players.Add(new Player(new Paddle(PaddleTexts, .07f, SpriteEffects.None, "paddle1" + Color.Blue, false, this), new Cursor(Crosshairs[Color.Blue], 0f),
                                playerControls[readyPlayers[0]], false, PlayerIndex.One, control, 0, options));
-                    // The second paddle sits at 6.2131853 rad, just below 2π, and is drawn
-                    // flipped. With the first at 0.07 rad, the two face each other across the seam
-                    // at 0.
-                    Players.Add(new Player(new Paddle(PaddleTexts, 6.2131853f, SpriteEffects.FlipVertically, "paddle2" + Color.Green, false, this), new Cursor(Crosshairs[Color.Green], 0.7853982f),
+                    // The second paddle sits 0.07 rad below 2π and is drawn flipped. With the
+                    // first at 0.07 rad, the two face each other across the seam at 0.
+                    Players.Add(new Player(new Paddle(PaddleTexts, MathHelper.TwoPi - .07f, SpriteEffects.FlipVertically, "paddle2" + Color.Green, false, this), new Cursor(Crosshairs[Color.Green], MathHelper.PiOver4),
                                playerControls[readyPlayers[1]], false, PlayerIndex.Two, control, 0, options));
                 }
                 else
@@ -168,8 +167,8 @@ namespace GravityPong {
                                playerControls[readyPlayers[0]], options.rumble, readyPlayers[0], control.cStates[(int)readyPlayers[0]], 0, options));
 
                     Color col2 = Control.PlayerColor(readyPlayers[1]);
-                    Paddle tempPaddle2 = new Paddle(PaddleTexts, 6.2131853f, SpriteEffects.FlipVertically, "paddle2" + col2, false, this);
-                    Players.Add(new Player(tempPaddle2, new Cursor(Crosshairs[col2], 0.7853982f),
+                    Paddle tempPaddle2 = new Paddle(PaddleTexts, MathHelper.TwoPi - .07f, SpriteEffects.FlipVertically, "paddle2" + col2, false, this);
+                    Players.Add(new Player(tempPaddle2, new Cursor(Crosshairs[col2], MathHelper.PiOver4),
                                playerControls[readyPlayers[1]], options.rumble, readyPlayers[1], control.cStates[(int)readyPlayers[1]], 0, options));
                 }
             }
@@ -230,7 +229,7 @@ namespace GravityPong {
             timer = LoseTime;
             hasFlipped = false;
             losePaddle = paddle;
-            Players[losePaddle].Rumble(LoseRumbleTime, .8f);
+            Players[losePaddle].Rumble(LoseRumbleTime, LoseRumbleSpeed);
             int directionLoc = direction;
             // Spawns 24 extra field sprites at the loss angle. Their spin rate is random in [0,
             // 0.4). HitRumbleTime is reused purely as that numeric bound.
@@ -377,7 +376,7 @@ namespace GravityPong {
                     foreach (Powerup i in powerups)
                     {
                         if (players[0].Cursor.Capturable && Vector2.Distance(players[0].Cursor.Position, Utility.screenpol2cart(i.R, i.Th)) <= (players[0].Cursor.Radius))
-                            if (powerupsOf(players[0]) < 6 && i.State == CollectState.COLLECTABLE)
+                            if (powerupsOf(players[0]) < PowerupMax && i.State == CollectState.COLLECTABLE)
                             {
                                 SoundHandler.Play(SoundHandler.collect[Powerup.typeAsStr(i.Type)], options.Voicevol);
                                 if (players[0].Points < 99)
@@ -397,7 +396,7 @@ namespace GravityPong {
                     foreach (Powerup i in powerups)
                     {
                         if (players[1].Cursor.Capturable && Vector2.Distance(players[1].Cursor.Position, Utility.screenpol2cart(i.R, i.Th)) <= (players[1].Cursor.Radius))
-                            if (powerupsOf(players[1]) < 6 && i.State == CollectState.COLLECTABLE)
+                            if (powerupsOf(players[1]) < PowerupMax && i.State == CollectState.COLLECTABLE)
                             {
                                 SoundHandler.Play(SoundHandler.collect[Powerup.typeAsStr(i.Type)], options.Voicevol);
                                 if (players[1].Points < 99)
@@ -420,7 +419,7 @@ namespace GravityPong {
                         foreach (Powerup i in powerups)
                         {
                             if (p.Cursor.Capturable && Vector2.Distance(p.Cursor.Position, Utility.screenpol2cart(i.R, i.Th)) <= (p.Cursor.Radius))
-                                if (i.State == CollectState.COLLECTABLE && powerupsOf(p) < 6)
+                                if (i.State == CollectState.COLLECTABLE && powerupsOf(p) < PowerupMax)
                                 {
                                     SoundHandler.Play(SoundHandler.collect[Powerup.typeAsStr(i.Type)], options.Voicevol);
                                     if (p.Points < 99)
@@ -645,7 +644,7 @@ namespace GravityPong {
                     {
                         // Slot machine gives each player with a free slot (fewer than 6) one
                         // random collected powerup. This is the owner too.
-                        if (powerupsOf(temp) < 6)
+                        if (powerupsOf(temp) < PowerupMax)
                         {
                             Powerup newP2 = new Powerup(PowerupTexts, rMax - .01f, 0, -0.18f, 0, options.randomSlotPup(), this);
                             if (newP2.Type == PType.SLOT_MACHINE)
@@ -690,7 +689,7 @@ namespace GravityPong {
                             bool oneStole = false;
                             foreach (Powerup i in powerups)
                             {
-                                if (i.State == CollectState.COLLECTED && !oneStole && i.Owner == temp && powerupsOf(p.Owner) < 6)
+                                if (i.State == CollectState.COLLECTED && !oneStole && i.Owner == temp && powerupsOf(p.Owner) < PowerupMax)
                                 {
                                     i.Owner = p.Owner;
                                     oneStole = true;
@@ -871,7 +870,7 @@ namespace GravityPong {
                 int flip = Utility.Random() < .5f ? 1 : -1;
                 // In two-player mode the ball starts at angle π, opposite the seam where both
                 // paddles sit, heading randomly toward one player.
-                Balls.Add(new Ball(BallTexts, .5f, 3.1415927f, Ball.defaultDR, 0.72f * flip, this));
+                Balls.Add(new Ball(BallTexts, .5f, MathHelper.Pi, Ball.defaultDR, Ball.defaultDTh2P * flip, this));
             }
             else if (gameType == GameType.GAMEMULTI)
             {
@@ -888,13 +887,13 @@ namespace GravityPong {
                 // More players make balls slower. The speed factor is 0.8^(n-2): 1 for 2 players,
                 // 0.64 for 4, and about 0.41 for 6.
                 float drMod = (float)Math.Pow(.8, numPaddles - 2);
-                Balls.Add(new Ball(BallTexts, .5f, values[Utility.RandInt(values.Count)], Ball.defaultDR * drMod, 0.57f * flip * drMod, this));
+                Balls.Add(new Ball(BallTexts, .5f, values[Utility.RandInt(values.Count)], Ball.defaultDR * drMod, Ball.defaultDThMultiP * flip * drMod, this));
             }
             else if (gameType == GameType.WALLBALL)
             {
                 // Wall practice serves toward the player's paddle at the seam, which is why the
                 // angular speed is negative.
-                Balls.Add(new Ball(BallTexts, .5f, 3.1415927f, Ball.defaultDR, -0.72f, this));
+                Balls.Add(new Ball(BallTexts, .5f, MathHelper.Pi, Ball.defaultDR, -Ball.defaultDTh2P, this));
             }
         }
 
@@ -1661,14 +1660,13 @@ namespace GravityPong {
                         timer = LoadTime;
                         foreach (Player p in Players)
                         {
-                            // Paddle and cursor stats are reset to fixed base values here, not
-                            // derived from the options. Changing a base speed or radius elsewhere
-                            // must be mirrored in these lines.
+                            // Paddle and cursor stats are reset to their base values here, not
+                            // derived from the options.
                             p.Paddle.TempScale = new Vector2(1, 1);
-                            p.Paddle.DR = 150f;
+                            p.Paddle.DR = Paddle.DRNorm;
                             p.Paddle.Effects.Clear();
-                            p.Cursor.Radius = 40f;
-                            p.Cursor.Weight = .12f;
+                            p.Cursor.Radius = Cursor.RADIUS_NORM;
+                            p.Cursor.Weight = Cursor.WEIGHT_NORM;
                         }
                         // Restores the spawn modifier because any Madness copies removed at round
                         // end never ran their endPowerUp.
@@ -1812,7 +1810,7 @@ namespace GravityPong {
                 batch.DrawString(scoreFont, "P" + play.PlayerNum + " Score: " + play.Points, Utility.screenOrigin + Utility.screenSize - ScoreDist * mod - ScoreSpace * mod, play.PlayerColor, 0f, Vector2.Zero, mod, SpriteEffects.None, 0f);
                 if (pupsOn)
                 {
-                    for (int i = 0; i < 6; i++)
+                    for (int i = 0; i < PowerupMax; i++)
                     {
                         Vector2 temp = Utility.screenOrigin + Utility.screenSize - (PowerupSlimDist + PowerupTopSpace + (PowerupSpace * i)) * mod;
                         Vector2 modifPower = PowerupTexts["template"].Scale;
@@ -1838,7 +1836,7 @@ namespace GravityPong {
                 batch.DrawString(scoreFont, "P" + play.PlayerNum + " Score: " + play.Points, Utility.screenOrigin + ScoreDist * mod, play.PlayerColor, 0f, Vector2.Zero, mod, SpriteEffects.None, 0f);
                 if (pupsOn)
                 {
-                    for (int i = 0; i < 6; i++)
+                    for (int i = 0; i < PowerupMax; i++)
                     {
                         Vector2 temp = Utility.screenOrigin + (PowerupSlimDist + PowerupSpace * i) * mod;
                         Vector2 modifPower = PowerupTexts["template"].Scale;
@@ -1862,7 +1860,7 @@ namespace GravityPong {
                 batch.DrawString(scoreFont, "P" + play.PlayerNum + " Score: " + play.Points, Utility.screenOrigin + new Vector2(ScoreDist.X * mod, Utility.screenSize.Y - (ScoreDist.Y * mod) - ScoreSpace.Y * mod), play.PlayerColor, 0f, Vector2.Zero, mod, SpriteEffects.None, 0f);
                 if (pupsOn)
                 {
-                    for (int i = 0; i < 6; i++)
+                    for (int i = 0; i < PowerupMax; i++)
                     {
                         Vector2 temp = Utility.screenOrigin + new Vector2((PowerupWideDist.X + PowerupTopSpace.X + (PowerupSpace.X * i)) * mod,
                                                             Utility.screenSize.Y - (PowerupWideDist.Y + PowerupTopSpace.Y + (PowerupSpace.Y * i)) * mod);
@@ -1888,7 +1886,7 @@ namespace GravityPong {
                 batch.DrawString(scoreFont, "P" + play.PlayerNum + " Score: " + play.Points, Utility.screenOrigin + new Vector2(Utility.screenSize.X - ScoreDist.X * mod - ScoreSpace.X * mod, ScoreDist.Y * mod), play.PlayerColor, 0f, Vector2.Zero, mod, SpriteEffects.None, 0f);
                 if (pupsOn)
                 {
-                    for (int i = 0; i < 6; i++)
+                    for (int i = 0; i < PowerupMax; i++)
                     {
                         Vector2 temp = Utility.screenOrigin + new Vector2(Utility.screenSize.X - ((PowerupWideDist.X + (PowerupSpace.X * i)) * mod),
                                                             (PowerupWideDist.Y + (PowerupSpace.Y * i)) * mod);
@@ -1914,7 +1912,7 @@ namespace GravityPong {
                 batch.DrawString(scoreFont, "P" + play.PlayerNum + " Score: " + play.Points, Utility.screenOrigin + ScoreLowDist * mod, play.PlayerColor, 0f, Vector2.Zero, mod, SpriteEffects.None, 0f);
                 if (pupsOn)
                 {
-                    for (int i = 0; i < 6; i++)
+                    for (int i = 0; i < PowerupMax; i++)
                     {
                         Vector2 temp = Utility.screenOrigin + (PowerupXWideDist + (PowerupSpace * i)) * mod;
                         batch.Draw(PowerupTexts["template"].Img, temp, null, play.PlayerColor, 0f, PowerupTexts["template"].Origin, PowerupTexts["template"].Scale, SpriteEffects.None, 0f);
@@ -1935,7 +1933,7 @@ namespace GravityPong {
                 batch.DrawString(scoreFont, "P" + play.PlayerNum + " Score: " + play.Points, Utility.screenOrigin + new Vector2(Utility.screenSize.X - ScoreLowDist.X * mod - ScoreSpace.X * mod, ScoreLowDist.Y * mod), play.PlayerColor, 0f, Vector2.Zero, mod, SpriteEffects.None, 0f);
                 if (pupsOn)
                 {
-                    for (int i = 0; i < 6; i++)
+                    for (int i = 0; i < PowerupMax; i++)
                     {
                         Vector2 temp = Utility.screenOrigin + Utility.screenSize - (PowerupXWideDist + PowerupTopSpace + (PowerupSpace * i)) * mod;
                         batch.Draw(PowerupTexts["template"].Img, temp, null, play.PlayerColor, 0f, PowerupTexts["template"].Origin, PowerupTexts["template"].Scale, SpriteEffects.None, 0f);

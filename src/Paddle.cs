@@ -129,8 +129,8 @@ namespace GravityPong
 
             tempScale = new Vector2(1, 1);
             // This is the X scale at which the paddle width equals the ring width plus both
-            // margins. It uses the same 0.03 as extraSpace.
-            clampval = ((world.rMax - world.rMin) + 2 * 0.03f) * (Utility.screenRadius / width);
+            // margins.
+            clampval = ((world.rMax - world.rMin) + 2 * extraSpace) * (Utility.screenRadius / width);
             // The paddle starts centered on the ring. This must come after tempScale is set,
             // because Width reads it.
             r = ((world.rMin + world.rMax) / 2) - Width / 2;

@@ -99,7 +99,7 @@ namespace GravityPong
                 world.options.achieveGoals[20].update(world.options, 1);
                 world.options.achieveGoals[21].update(world.options, 1);
 				associatedplayer = value;
-				if (world.powerupsOf(associatedplayer) == 6)
+				if (world.powerupsOf(associatedplayer) == GameWorld.PowerupMax)
 				{
 					world.options.achieveGoals[26].update(world.options, true);
 				}
