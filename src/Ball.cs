@@ -170,7 +170,7 @@ namespace GravityPong {
             // Rumble strength follows the new angular speed. A speed of 1.0 gives 0.48, and
             // the floor is 0.15.
             float rum = MathHelper.Clamp(0.55f * Math.Abs(DTh) - 0.07f,0.15f,0.7f);
-            pad.Owner.Rumble(dThminNorm,rum);
+            pad.Owner.Rumble(GameWorld.HitRumbleTime,rum);
             if (Effects.Contains("electric")) {
                 // Replaces the radial speed, including the push just added, with a random value
                 // over the full allowed range.
@@ -230,7 +230,7 @@ namespace GravityPong {
 
             SoundHandler.Play(SoundHandler.passthrough, options.Sfxvol);
             float rum = MathHelper.Clamp(0.55f * Math.Abs(DTh) - 0.07f, 0.15f, 0.7f);
-            pad.Owner.Rumble(dThminNorm, rum);
+            pad.Owner.Rumble(GameWorld.HitRumbleTime, rum);
             if (Effects.Contains("electric")) {
                 DR = Utility.Random(-dRmax,dRmax);
                 SoundHandler.Play(SoundHandler.buzz, options.Sfxvol);
@@ -267,16 +267,16 @@ namespace GravityPong {
             if (Effects.Contains("rocket")) {
                 // Grows both speeds by 30% per second, compounding each frame, up to the setter
                 // limits. At 60 frames per second that is about 0.5% per frame.
-                DR += DR * dThminMin * elapsed;
-                DTh += DTh * dThminMin * elapsed;
+                DR += DR * 0.3f * elapsed;
+                DTh += DTh * 0.3f * elapsed;
                 Particle p = new Particle(Utility.screenpol2cart(r, th), Vector2.Zero, Color.White, pics["poof"],pics["poof"].Scale, Utility.Random() * MathHelper.Pi, Utility.Random(), 2.0f);
                 p.Fade = true;
                 world.LowParticles.Add(p);
             }
             if (Effects.Contains("parachute")) {
                 // Shrinks both speeds by the same rate. DTh cannot fall below dThmin.
-                DR -= DR * dThminMin * elapsed;
-                DTh -= DTh * dThminMin * elapsed;
+                DR -= DR * 0.3f * elapsed;
+                DTh -= DTh * 0.3f * elapsed;
                 Vector2 vel = Utility.polvel2cart(DTh, DR, R, Th);
                 // Turns the parachute image to face along the ball's screen velocity.
                 Particle p = new Particle(Utility.screenpol2cart(r, th), Vector2.Zero, Color.White, pics["para"], pics["para"].Scale, -(float)Math.Atan2(vel.X,vel.Y), 0.0f, 0.0f);

@@ -232,13 +232,13 @@ namespace GravityPong {
             Players[losePaddle].Rumble(LoseRumbleTime, LoseRumbleSpeed);
             int directionLoc = direction;
             // Spawns 24 extra field sprites at the loss angle. Their spin rate is random in [0,
-            // 0.4). HitRumbleTime is reused purely as that numeric bound.
+            // 0.4).
             for (int i = 0; i < 24; i++)
             {
                 // A direction of 0 means no fixed side, so each spinning field picks its own
                 // random sign.
                 if (direction == 0) directionLoc = Utility.Random() >= .5f ? 1 : -1;
-                loseFields.Add(new Field(WorldTexts["field"], theta, (Utility.Random(0, HitRumbleTime) * directionLoc)));
+                loseFields.Add(new Field(WorldTexts["field"], theta, (Utility.Random(0, .4f) * directionLoc)));
             }
 
             bool supressed = false;
@@ -632,11 +632,10 @@ namespace GravityPong {
                     foreach (Ball b in ballChecks2)
                     {
                         // Quad ball adds three copies per ball with randomly scaled speeds in the
-                        // other three combinations of radial and angular direction. LoseTime (1.3)
-                        // is reused as the upper bound of the radial scale.
-                        copyBall(b, -b.DR * Utility.Random(.7f, LoseTime), (b.DTh * Utility.Random()));
-                        copyBall(b, (b.DR * Utility.Random(.7f, LoseTime)), -(b.DTh * Utility.Random()));
-                        copyBall(b, -b.DR * Utility.Random(.7f, LoseTime), -(b.DTh * Utility.Random()));
+                        // other three combinations of radial and angular direction.
+                        copyBall(b, -b.DR * Utility.Random(.7f, 1.3f), (b.DTh * Utility.Random()));
+                        copyBall(b, (b.DR * Utility.Random(.7f, 1.3f)), -(b.DTh * Utility.Random()));
+                        copyBall(b, -b.DR * Utility.Random(.7f, 1.3f), -(b.DTh * Utility.Random()));
                     }
                     break;
                 case PType.SLOT_MACHINE:
@@ -732,7 +731,7 @@ namespace GravityPong {
                 case PType.CURSOR_SLOW:
                     foreach (Player play in players)
                         if (!play.Equals(p.Owner))
-                            play.Cursor.Weight *= HitRumbleTime;
+                            play.Cursor.Weight *= .4f;
                     break;
                 case PType.CURSOR_CONFUSION:
                     foreach (Player play in players)
@@ -813,7 +812,7 @@ namespace GravityPong {
                     {
                         b.Effects.Remove("acid");
                         b.DTh /= .9f;
-                        b.DR /= LoseTime;
+                        b.DR /= 1.3f;
                     }
                     break;
                 case PType.FREEZE_BALL:
@@ -845,7 +844,7 @@ namespace GravityPong {
                 case PType.CURSOR_SLOW:
                     foreach (Player play in players)
                         if (!play.Equals(p.Owner))
-                            play.Cursor.Weight /= HitRumbleTime;
+                            play.Cursor.Weight /= .4f;
                     break;
                 case PType.CURSOR_CONFUSION:
                     foreach (Player play in players)
