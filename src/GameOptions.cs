@@ -281,7 +281,7 @@ namespace GravityPong
         public bool isLocked(Song song)
         {
             int index = SoundHandler.getIndexOf(song);
-            return index >= songlock.Count  || songlock[SoundHandler.getIndexOf(song)];
+            return index >= songlock.Count  || songlock[index];
         }
 
         /// <summary>

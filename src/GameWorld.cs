@@ -162,13 +162,11 @@ namespace GravityPong {
                 else
                 {
                     Color col1 = Control.PlayerColor(readyPlayers[0]);
-                    Paddle tempPaddle1 = new Paddle(PaddleTexts, .07f, SpriteEffects.None, "paddle1" + col1, false, this);
-                    Players.Add(new Player(tempPaddle1, new Cursor(Crosshairs[col1], 0f),
+                    Players.Add(new Player(new Paddle(PaddleTexts, .07f, SpriteEffects.None, "paddle1" + col1, false, this), new Cursor(Crosshairs[col1], 0f),
                                playerControls[readyPlayers[0]], options.rumble, readyPlayers[0], control.cStates[(int)readyPlayers[0]], 0, options));
 
                     Color col2 = Control.PlayerColor(readyPlayers[1]);
-                    Paddle tempPaddle2 = new Paddle(PaddleTexts, MathHelper.TwoPi - .07f, SpriteEffects.FlipVertically, "paddle2" + col2, false, this);
-                    Players.Add(new Player(tempPaddle2, new Cursor(Crosshairs[col2], MathHelper.PiOver4),
+                    Players.Add(new Player(new Paddle(PaddleTexts, MathHelper.TwoPi - .07f, SpriteEffects.FlipVertically, "paddle2" + col2, false, this), new Cursor(Crosshairs[col2], MathHelper.PiOver4),
                                playerControls[readyPlayers[1]], options.rumble, readyPlayers[1], control.cStates[(int)readyPlayers[1]], 0, options));
                 }
             }
@@ -215,8 +213,7 @@ namespace GravityPong {
                 else
                 {
                     Color col1 = Control.PlayerColor(readyPlayers[0]);
-                    Paddle tempPaddle1 = new Paddle(PaddleTexts, .07f, SpriteEffects.None, "paddle1" + col1, false, this);
-                    Players.Add(new Player(tempPaddle1, new Cursor(Crosshairs[col1], 0f),
+                    Players.Add(new Player(new Paddle(PaddleTexts, .07f, SpriteEffects.None, "paddle1" + col1, false, this), new Cursor(Crosshairs[col1], 0f),
                                playerControls[readyPlayers[0]], options.rumble, readyPlayers[0], control.cStates[(int)readyPlayers[0]], 0, options));
                 }
             }
@@ -1592,7 +1589,7 @@ namespace GravityPong {
                 timer -= elapsed;
                 // The losing paddle shrinks vertically over the loss animation, scaled from the
                 // remaining timer against the 0.39 to LoseTime range given to Utility.toPercent.
-                Players[losePaddle].Paddle.TempScale = new Vector2(Players[losePaddle].Paddle.TempScale.X, Utility.toPercent(timer, .39000002f, LoseTime));
+                Players[losePaddle].Paddle.TempScale = new Vector2(Players[losePaddle].Paddle.TempScale.X, Utility.toPercent(timer, .39f, LoseTime));
                 foreach (Field c in fields)
                     c.Update(elapsed);
                 foreach (Field c in loseFields)

@@ -53,7 +53,7 @@ namespace GravityPong
             char[] delimiter= {'\n'};
             // Only the first two lines of words2 are kept, so any text after a second newline is
             // dropped. With no newline, text3 stays empty and Draw uses the single-line layout.
-            string[] splitWords = (words2).Split(delimiter);
+            string[] splitWords = words2.Split(delimiter);
             text2 = splitWords[0];
             text3 = "";
             if (splitWords.Length > 1)

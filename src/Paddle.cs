@@ -44,7 +44,7 @@ namespace GravityPong
         {
             // Only the X (radial) scale is clamped, to 0.1 up to the width that fills the ring
             // plus margins. Y is returned unclamped.
-            get { return new Vector2(tempScale.X, tempScale.Y) { X = MathHelper.Clamp(tempScale.X, 0.1f, clampval) }; }
+            get { return new Vector2(MathHelper.Clamp(tempScale.X, 0.1f, clampval), tempScale.Y); }
             set
             {
                 tempScale = value;
@@ -107,7 +107,7 @@ namespace GravityPong
         Vector2 forwardVec;
         SpriteEffects flip;
         String type;
-        Microsoft.Xna.Framework.Vector2 tempScale;
+        Vector2 tempScale;
         private GameWorld world;
         private readonly float clampval;
         private Player owner;

@@ -46,12 +46,11 @@ namespace GravityPong
                     // Cleared first so the next read reuses this result until Update or a caller
                     // sets Moved again.
                     Moved = false;
-                    Vector2 pos = new Vector2();
                     // With no rotation the box is the scaled texture offset by the scaled origin.
                     // This path needs Texture to be set.
                     if (Rotation == 0)
                     {
-                        pos = Position - Origin * Scale;
+                        Vector2 pos = Position - Origin * Scale;
                         rectangle = new RectangleF(pos.X, pos.Y,
                             Texture.Width * Scale.X, Texture.Height * Scale.Y);
                         return rectangle;
@@ -62,10 +61,10 @@ namespace GravityPong
                     Vector2 origin = Origin * Scale;
                     // The diagonal corners are measured here and the other two corners on the next
                     // line, with the origin scaled like the size.
-                    float max = (float)Math.Max(origin.Length(), (size - origin).Length());
-                    float max2 = (float)Math.Max(new Vector2(size.X - origin.X, origin.Y).Length(),
+                    float max = Math.Max(origin.Length(), (size - origin).Length());
+                    float max2 = Math.Max(new Vector2(size.X - origin.X, origin.Y).Length(),
                         new Vector2(origin.X, size.Y - origin.Y).Length());
-                    max = (float)Math.Max(max, max2);
+                    max = Math.Max(max, max2);
                     rectangle = new RectangleF(Position.X - max, Position.Y - max,
                         max * 2, max * 2);
                     return rectangle;

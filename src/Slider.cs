@@ -63,7 +63,7 @@ namespace GravityPong
             {
                 // With X 100, width 200, knob width 20 and ValueMax 1, a click at x 190 gives 90 /
                 // 180 = 0.5.
-                this.Val = ((float)(pos.X - X)) / (width - slider.Width) * ValueMax;
+                this.Val = (pos.X - X) / (width - slider.Width) * ValueMax;
                 return true;
             }
             return false;

@@ -81,19 +81,18 @@ namespace GravityPong {
         public static Vector2 pol2cart(Vector2 global, float r, float angle) {//circular coordiantes (normalized)
             // Y is subtracted because screen Y grows downward, which makes positive angles
             // counter-clockwise on screen.
-            return new Vector2((float)(global.X + r * Math.Cos((double)angle)), (float)(global.Y - r * Math.Sin((double)angle)));
+            return new Vector2((float)(global.X + r * Math.Cos(angle)), (float)(global.Y - r * Math.Sin(angle)));
         }
         public static Vector2 polvel2cart(float dtheta, float dr, float r, float angle) {
-            Vector2 pos = new Vector2((float)(dr * Math.Cos((double)angle) - dtheta * Math.Sin((double)angle)), (float)(-dr * Math.Sin((double)angle) - dtheta * Math.Cos((double)angle)));
-            return pos;
+            return new Vector2((float)(dr * Math.Cos(angle) - dtheta * Math.Sin(angle)), (float)(-dr * Math.Sin(angle) - dtheta * Math.Cos(angle)));
         }
         public static Vector2 screenpol2cart(float r, float angle) {//circular coordinates using screen as center, with r set as number of radii away
             // r is in screen radii. r = 1 at angle 0 is screenCenter plus (screenRadius, 0).
-            return new Vector2((float)(screenCenter.X + r * screenRadius * Math.Cos((double)angle)), (float)(screenCenter.Y - r * screenRadius * Math.Sin((double)angle)));
+            return new Vector2((float)(screenCenter.X + r * screenRadius * Math.Cos(angle)), (float)(screenCenter.Y - r * screenRadius * Math.Sin(angle)));
         }
         public static Vector2 cart2pol(Vector2 global, Vector2 pos) {//normalized
                 //r,theta
-            float angle = (float)Math.Atan((double)((global.Y - pos.Y) / (pos.X - global.X)));
+            float angle = (float)Math.Atan((global.Y - pos.Y) / (pos.X - global.X));
             if (pos.Y <= global.Y && pos.X >= global.X) {                //Q1 cos +, sin +
                 //nothing
             } else if (pos.Y <= global.Y && pos.X < global.X) {          //Q2 cos -, sin +
