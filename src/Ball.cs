@@ -152,19 +152,18 @@ namespace GravityPong {
             // Reverses the angular direction and speeds it up by 4%. The DTh setter then clamps
             // the result.
             DTh *= -1.04f;
-            // Radial midpoint of the paddle, taking pad.R as one end.
-            float pct = pad.R + pad.Width / 2;
+            float center = pad.Center;
             // Signed offset from the midpoint as a fraction of the half-width, clamped to 0..1 and
             // scaled by 0.33. A hit three quarters of the way out gives about 0.25.
-            float angact = Utility.toPercent(Math.Abs(R - pct), 0, pad.Width / 2) * Math.Sign(R - pct) * 0.33f;
+            float push = Utility.toPercent(Math.Abs(R - center), 0, pad.Width / 2) * Math.Sign(R - center) * 0.33f;
             // A push in the same radial direction as DR slows the angular speed by half the push;
             // an opposing push speeds it up.
-            if (Math.Sign(angact) == Math.Sign(DR)) {
-                DTh -= Math.Abs(angact) * Math.Sign(DTh) * 0.5f;
+            if (Math.Sign(push) == Math.Sign(DR)) {
+                DTh -= Math.Abs(push) * Math.Sign(DTh) * 0.5f;
             } else {
-                DTh += Math.Abs(angact) * Math.Sign(DTh) * 0.5f;
+                DTh += Math.Abs(push) * Math.Sign(DTh) * 0.5f;
             }
-            DR += angact;
+            DR += push;
 
             SoundHandler.Play(SoundHandler.bounce, options.Sfxvol);
             // Rumble strength follows the new angular speed. A speed of 1.0 gives 0.48, and
@@ -219,14 +218,14 @@ namespace GravityPong {
             // The ball keeps its direction, gains 4% and gets a weaker radial push (0.15) than on
             // a deflect.
             DTh *= 1.04f;
-            float pct = pad.R + pad.Width / 2;
-            float angact = Utility.toPercent(Math.Abs(R - pct), 0, pad.Width / 2) * Math.Sign(R - pct) * 0.15f;
-            if (Math.Sign(angact) == Math.Sign(DR)) {
-                DTh -= Math.Abs(angact) * Math.Sign(DTh) * 0.5f;
+            float center = pad.Center;
+            float push = Utility.toPercent(Math.Abs(R - center), 0, pad.Width / 2) * Math.Sign(R - center) * 0.15f;
+            if (Math.Sign(push) == Math.Sign(DR)) {
+                DTh -= Math.Abs(push) * Math.Sign(DTh) * 0.5f;
             } else {
-                DTh += Math.Abs(angact) * Math.Sign(DTh) * 0.5f;
+                DTh += Math.Abs(push) * Math.Sign(DTh) * 0.5f;
             }
-            DR += angact;
+            DR += push;
 
             SoundHandler.Play(SoundHandler.passthrough, options.Sfxvol);
             float rum = MathHelper.Clamp(0.55f * Math.Abs(DTh) - 0.07f, 0.15f, 0.7f);

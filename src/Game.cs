@@ -972,23 +972,23 @@ namespace GravityPong
 			// crosshair on the right. The other types swap them.
 			if (type == ControlType.NORMAL || type == ControlType.SWITCHTRIGGER)
 			{
-				Picture pich = PaddleTexts["paddle1" + Control.PlayerColor(readyPlayers[index])];
-				spriteBatch.Draw(pich.Img, pos + new Vector2(-38, -20) * scale, null, pich.Color, 0, new Vector2(pich.Img.Width / 2f, 0), pich.Scale, SpriteEffects.None, 0);
+				Picture paddle = PaddleTexts["paddle1" + Control.PlayerColor(readyPlayers[index])];
+				spriteBatch.Draw(paddle.Img, pos + new Vector2(-38, -20) * scale, null, paddle.Color, 0, new Vector2(paddle.Img.Width / 2f, 0), paddle.Scale, SpriteEffects.None, 0);
 			}
 			else 
 			{
-				Picture control = Crosshairs[Control.PlayerColor(readyPlayers[index])];
-				spriteBatch.Draw(control.Img, pos + new Vector2(-40, -30) * scale, null, control.Color, 0, new Vector2(control.Img.Width / 2f, 0), control.Scale, SpriteEffects.None, 0);
+				Picture crosshair = Crosshairs[Control.PlayerColor(readyPlayers[index])];
+				spriteBatch.Draw(crosshair.Img, pos + new Vector2(-40, -30) * scale, null, crosshair.Color, 0, new Vector2(crosshair.Img.Width / 2f, 0), crosshair.Scale, SpriteEffects.None, 0);
 			}
 			if (type == ControlType.NORMAL || type == ControlType.SWITCHTRIGGER)
 			{
-				Picture control = Crosshairs[Control.PlayerColor(readyPlayers[index])];
-				spriteBatch.Draw(control.Img, pos + new Vector2(40, -30) * scale, null, control.Color, 0, new Vector2(control.Img.Width / 2f, 0), control.Scale, SpriteEffects.None, 0);
+				Picture crosshair = Crosshairs[Control.PlayerColor(readyPlayers[index])];
+				spriteBatch.Draw(crosshair.Img, pos + new Vector2(40, -30) * scale, null, crosshair.Color, 0, new Vector2(crosshair.Img.Width / 2f, 0), crosshair.Scale, SpriteEffects.None, 0);
 			}
 			else
 			{
-				Picture pich = PaddleTexts["paddle1" + Control.PlayerColor(readyPlayers[index])];
-				spriteBatch.Draw(pich.Img, pos + new Vector2(38, -20) * scale, null, pich.Color, 0, new Vector2(pich.Img.Width / 2f, 0), pich.Scale, SpriteEffects.None, 0);
+				Picture paddle = PaddleTexts["paddle1" + Control.PlayerColor(readyPlayers[index])];
+				spriteBatch.Draw(paddle.Img, pos + new Vector2(38, -20) * scale, null, paddle.Color, 0, new Vector2(paddle.Img.Width / 2f, 0), paddle.Scale, SpriteEffects.None, 0);
 			}
 			Utility.drawButtonFunction(spriteBatch, scorefont, Buttons.RightStick, pos + new Vector2(90, -10) * scale, "", Color.White, 0.3f, 1, new Vector2(-0.03f,-0.03f));
 
@@ -1024,23 +1024,23 @@ namespace GravityPong
 			{
 				// Tube mode shows the tube sprite where draw2P shows the paddle, and keeps the
 				// same layout.
-				Picture pich = PaddleTexts["tube" + Control.PlayerColor(index)];
-				spriteBatch.Draw(pich.Img, pos + new Vector2(-38, -20) * scale, null, pich.Color, 0, new Vector2(pich.Img.Width / 2f, 0), pich.Scale, SpriteEffects.None, 0);
+				Picture paddle = PaddleTexts["tube" + Control.PlayerColor(index)];
+				spriteBatch.Draw(paddle.Img, pos + new Vector2(-38, -20) * scale, null, paddle.Color, 0, new Vector2(paddle.Img.Width / 2f, 0), paddle.Scale, SpriteEffects.None, 0);
 			}
 			else
 			{
-				Picture control = Crosshairs[Control.PlayerColor(index)];
-				spriteBatch.Draw(control.Img, pos + new Vector2(-40, -30) * scale, null, control.Color, 0, new Vector2(control.Img.Width / 2f, 0), control.Scale, SpriteEffects.None, 0);
+				Picture crosshair = Crosshairs[Control.PlayerColor(index)];
+				spriteBatch.Draw(crosshair.Img, pos + new Vector2(-40, -30) * scale, null, crosshair.Color, 0, new Vector2(crosshair.Img.Width / 2f, 0), crosshair.Scale, SpriteEffects.None, 0);
 			}
 			if (type == ControlType.NORMAL || type == ControlType.SWITCHTRIGGER )
 			{
-				Picture control = Crosshairs[Control.PlayerColor(index)];
-				spriteBatch.Draw(control.Img, pos + new Vector2(40, -30) * scale, null, control.Color, 0, new Vector2(control.Img.Width / 2f, 0), control.Scale, SpriteEffects.None, 0);
+				Picture crosshair = Crosshairs[Control.PlayerColor(index)];
+				spriteBatch.Draw(crosshair.Img, pos + new Vector2(40, -30) * scale, null, crosshair.Color, 0, new Vector2(crosshair.Img.Width / 2f, 0), crosshair.Scale, SpriteEffects.None, 0);
 			}
 			else
 			{
-				Picture pich = PaddleTexts["tube" + Control.PlayerColor(index)];
-				spriteBatch.Draw(pich.Img, pos + new Vector2(38, -20) * scale, null, pich.Color, 0, new Vector2(pich.Img.Width / 2f, 0), pich.Scale, SpriteEffects.None, 0);
+				Picture paddle = PaddleTexts["tube" + Control.PlayerColor(index)];
+				spriteBatch.Draw(paddle.Img, pos + new Vector2(38, -20) * scale, null, paddle.Color, 0, new Vector2(paddle.Img.Width / 2f, 0), paddle.Scale, SpriteEffects.None, 0);
 			}
 			Utility.drawButtonFunction(spriteBatch, scorefont, Buttons.RightStick, pos + new Vector2(90, -10) * scale, "", Color.White, 0.3f, 1, new Vector2(-0.03f, -0.03f));
 

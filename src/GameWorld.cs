@@ -590,9 +590,9 @@ namespace GravityPong {
                     break;
                 case PType.FABRICATE:
                     Paddle userPaddle2 = p.Owner.Paddle;
-                    float up = userPaddle2.Top(userPaddle2.Center);
-                    float testUp = Ball.defaultDR;
-                    float addTest = 0;
+                    float th = userPaddle2.Top(userPaddle2.Center);
+                    float dr = Ball.defaultDR;
+                    float dth = 0;
                     if (userPaddle2.isTube)
                     {
                         if (Utility.Random() < .5f)
@@ -601,18 +601,18 @@ namespace GravityPong {
                             // angular speed. For a tube, it starts from the top or bottom edge at
                             // random with matching direction. For a paddle, it moves away from the
                             // owner's side.
-                            addTest = .72f;
-                            up = userPaddle2.TubeTop(userPaddle2.Center);
+                            dth = .72f;
+                            th = userPaddle2.TubeTop(userPaddle2.Center);
                         }
                         else
                         {
-                            addTest = -.72f;
-                            up = userPaddle2.TubeBottom(userPaddle2.Center);
+                            dth = -.72f;
+                            th = userPaddle2.TubeBottom(userPaddle2.Center);
                         }
                     }
                     else
-                        addTest = .72f * (p.Owner.Paddle.Flipped ? -1 : 1);
-                    Balls.Add(new Ball(BallTexts, userPaddle2.Center, up, testUp, addTest, this));
+                        dth = .72f * (p.Owner.Paddle.Flipped ? -1 : 1);
+                    Balls.Add(new Ball(BallTexts, userPaddle2.Center, th, dr, dth, this));
                     break;
                 case PType.MULTIBALL:
                     ballFlag = true;

@@ -251,10 +251,10 @@ namespace GravityPong
             Point n = new Point((int)pos.X, (int)pos.Y);
             for (int i = 0; i < Boxes.Count; i++)
             {
-                PowerupSetBox pba = Boxes[i];
-                if (pba.Rectangle.Contains(n) && pba.State != OptionState.DISABLED)
+                PowerupSetBox box = Boxes[i];
+                if (box.Rectangle.Contains(n) && box.State != OptionState.DISABLED)
                 {
-                    options.setSetPowerupSet(pba.set);
+                    options.setSetPowerupSet(box.set);
                     closing = true;
                     return true;
                 }
@@ -273,11 +273,11 @@ namespace GravityPong
             batch.Draw(square.Img, rect, borderColor * offset);
             // The inner rectangle is inset by border pixels on every side, leaving a 3-pixel
             // frame.
-            batch.Draw(square.Img, new Rectangle(rect.Left + border, rect.Top + border, rect.Width - border * 2, rect.Height - border * 2), Color.Black * offset);
+            batch.Draw(square.Img, new Rectangle(rect.Left + border, rect.Top + border, rect.Width - border * 2, rect.Height - border * 2), innerColor * offset);
 
-            foreach (PowerupSetBox pba in Boxes)
+            foreach (PowerupSetBox box in Boxes)
             {
-                pba.Draw(batch, offset);
+                box.Draw(batch, offset);
             }
         }
     }
