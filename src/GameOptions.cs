@@ -777,8 +777,6 @@ namespace GravityPong
                                 // file keep their constructor values, and volumes pass through
                                 // their clamping setters.
                                 loaded = (GameOptions)serializer.Deserialize(stream2);
-                                stream2.Close();
-                                stream2.Dispose();
                                 Utility.message = "";
                             }
                         }
